@@ -9,6 +9,12 @@ namespace Velneto.RISr2.r2SmControl
 		public delegate void StateChangedDelegate(SessionState state);
 		public event StateChangedDelegate StateChanged;
 
+		public CoreStateChangeHandler(Session session)
+		{
+			this.coreSession = session;
+			this.coreSession.OnStateChanged += new _ISessionEvents_OnStateChangedEventHandler(coreSession_OnStateChanged);
+		}
+
 		/// <summary>
 		/// Reused by caller when needed. 
 		/// It is not necessary to reset if we are sure that we issue a start always after a stop

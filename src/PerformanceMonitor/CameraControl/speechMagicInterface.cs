@@ -48,6 +48,7 @@ using Velneto.RISr2.Lib.Exceptions;
 using Velneto.RISr2.Lib.ImageFormat;
 using Velneto.RISr2.Peripherals;
 using Velneto.RISr2.Logging;
+using PhilipsState = SpeechMagic.Interop.SmIaCore.SessionState;
 
 namespace Velneto.RISr2.r2SmControl
 {
@@ -917,6 +918,30 @@ namespace Velneto.RISr2.r2SmControl
         //SM #122 SpellingRecognizer.
         public void InitSpellingRecognizer()
         {
+            Logger.Log(123552, "InitSpellingRecognizer entered.");
+            if (mSession == null)
+            {
+                Logger.Log(100455);
+            }
+            else if (mySpellingRecognizer == null)
+            {
+                try
+                {
+                    Guid iaSpellid = typeof(ISpellingRecognizer).GUID;
+                    mySpellingRecognizer = (ISpellingRecognizer)mSession.CreateComponent(ref iaSpellid);
+                    mySpellingRecognizer.Open2(
+                        User,                                   // Mandatory
+                        ref mUserProfile.InputChannel,          // Mandatory
+                        (LanguageId)(mUserProfile.Language),    // Mandatory
+                        mUserProfile.Context);                  // Optional (default "")
+                }
+                catch (System.Exception ex)
+                {
+                    Logger.Log(100456, ex);
+                    throw;
+                }
+            }
+            Logger.Log(123552, "InitSpellingRecognizer exit.");
         }
 
         public void CloseRecognizers()
@@ -1937,14 +1962,14 @@ namespace Velneto.RISr2.r2SmControl
                     if (mDocumentObjects[mAlias].myIDocument != null)
                     {
                         mDocumentObjects[mAlias].myIDocument.Close();
-                        Marshal.ReleaseComObject(mDocumentObjects[mAlias].myIDocument);
+                        if (Marshal.IsComObject(mDocumentObjects[mAlias].myIDocument)) Marshal.ReleaseComObject(mDocumentObjects[mAlias].myIDocument);
                         mDocumentObjects[mAlias].myIDocument = null;
                     }
 
                     if (mEditor != null && mDocumentObjects[mAlias].myITextDocument != null)
                     {
                         mEditor.RemoveDocument(mDocumentObjects[mAlias].myITextDocument.Id);
-                        Marshal.ReleaseComObject(mDocumentObjects[mAlias].myITextDocument);
+                        if (Marshal.IsComObject(mDocumentObjects[mAlias].myITextDocument)) Marshal.ReleaseComObject(mDocumentObjects[mAlias].myITextDocument);
                         mDocumentObjects[mAlias].myITextDocument = null;
                     }
                 }
@@ -3025,7 +3050,7 @@ namespace Velneto.RISr2.r2SmControl
                 finally
                 {
                     mEditor.RemoveDocument("TEMP");
-                    Marshal.ReleaseComObject(textDoc);
+                    if (Marshal.IsComObject(textDoc)) Marshal.ReleaseComObject(textDoc);
                     GC.Collect();
                 }
             }
@@ -3063,7 +3088,7 @@ namespace Velneto.RISr2.r2SmControl
                 finally
                 {
                     mEditor.RemoveDocument("TEMP");
-                    Marshal.ReleaseComObject(textDoc);
+                    if (Marshal.IsComObject(textDoc)) Marshal.ReleaseComObject(textDoc);
                     GC.Collect();
                 }
             }
@@ -3992,7 +4017,7 @@ namespace Velneto.RISr2.r2SmControl
             {
                 reportArea.Save(aFilePath);
                 mEditor.RemoveDocument("TEMP");
-                Marshal.ReleaseComObject(reportArea);
+                if (Marshal.IsComObject(reportArea)) Marshal.ReleaseComObject(reportArea);
                 GC.Collect();
 
                 Logger.Log(123552, "InsertJumpPoint exit");
@@ -4016,7 +4041,7 @@ namespace Velneto.RISr2.r2SmControl
 
             reportArea.Save(aFilePath);
             mEditor.RemoveDocument("TEMP");
-            Marshal.ReleaseComObject(reportArea);
+            if (Marshal.IsComObject(reportArea)) Marshal.ReleaseComObject(reportArea);
             GC.Collect();
         }
 
@@ -4060,7 +4085,7 @@ namespace Velneto.RISr2.r2SmControl
                 stringReturn.Add(stringstuff);
             }
             mEditor.RemoveDocument("TEMP");
-            Marshal.ReleaseComObject(reportArea);
+            if (Marshal.IsComObject(reportArea)) Marshal.ReleaseComObject(reportArea);
             GC.Collect();
 
             return stringReturn;
