@@ -316,7 +316,7 @@ namespace Velneto.RISr2.r2SmControl
                 {
                     mAudio = value;
                     mAudio.VORLevel = VORLevel;
-                    mAudio.WindingSpeed = WindingSpeed;
+                    mAudio.WindingSpeed = base.WindingSpeed;
                     mAudio.AcousticFeedback = AcousticFeedback;
                 }
                 else
@@ -1755,7 +1755,7 @@ namespace Velneto.RISr2.r2SmControl
                 if (CDPerformanceLogger.IsDebugEnabled) CDPerformanceLogger.Debug(String.Format("speechMagicInterface.record record cannot start, method ended. elapsed: {0} ms", (cantRecordEndTime - startTime)));
                 Logger.Log(123552, "record cannot start.");
                 //activate Command Recognizer when Dictation fails to activate
-                if ((mSession != null) && (myCommandRecognizer != null) && (mSession.ActiveRecognizer != null) && (ActiveRecognizer == Recognizer.None) && (this.mSession.State == SessionState.sstStopped))
+                if ((mSession != null) && (myCommandRecognizer != null) && (mSession.ActiveRecognizer != null) && (ActiveRecognizer == Recognizer.Command) && (this.mSession.State == SessionState.sstStopped))
                 {
                     Logger.Log(123552, string.Format("record try in command mode. {0}.", DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss:ffff")));
                     if (CDPerformanceLogger.IsDebugEnabled) CDPerformanceLogger.Debug("speechMagicInterface.record calling Audio.Record");
