@@ -1,10 +1,12 @@
 // The RIS client's part, in short: start SpeechMagic for a user with the sample profile and
-// grammars beside this program, and print what it loaded.
+// grammars beside this program, print what it loaded, then dictate a report in the Word stand-in
+// from a recording (a WAV with its transcript), save it and print what was written.
 using System;
 using System.IO;
 using System.Windows.Forms;
 using Velneto.RISr2.r2Common.Reporting;
 using Velneto.RISr2.r2SmControl;
+using WordProxy;
 
 namespace r2SmControl.Example
 {
@@ -31,6 +33,29 @@ namespace r2SmControl.Example
             foreach (TreeNode grammar in grammars.Nodes)
                 foreach (TreeNode concept in grammar.Nodes)
                     Console.WriteLine("  {0} / {1}: {2} commands{3}", grammar.Text, concept.Text, concept.Nodes.Count, concept.Checked ? "" : " (not active)");
+
+            string work = Path.Combine(Path.GetTempPath(), "r2SmControl.Example");
+            if (Directory.Exists(work))
+                Directory.Delete(work, true);
+            Directory.CreateDirectory(work);
+            File.Copy(Path.Combine(here, "report", "chest.doc"), Path.Combine(work, "chest.doc"));
+            sm.openNew(Path.Combine(work, "chest.wav"), "CHEST1");
+            WordReport report = new WordReport(Path.Combine(work, "chest.doc"));
+            sm.ReportingSystem = report;
+            sm.ActivateDictation("CHEST1", 1, "DOC");
+            Console.WriteLine("Dictating with the {0} recognizer into: {1}", sm.ActiveRecognizer, ((RichTextBox)report.Document).Text.Replace("\n", " | "));
+
+            sm.record("CHEST1");
+            sm.RecordFromFile(Path.Combine(here, "report", "dictation.wav"));
+            sm.stop("CHEST1");
+            Console.WriteLine("Recorded {0} ms of audio.", sm.getStreamLength("CHEST1"));
+
+            sm.save("", "CHEST1");
+            sm.close("CHEST1");
+            Console.WriteLine("Saved report text:");
+            Console.Write(File.ReadAllText(Path.Combine(work, "chest.doc")));
+            foreach (string file in Directory.GetFiles(work))
+                Console.WriteLine("  wrote {0} ({1} bytes)", Path.GetFileName(file), new FileInfo(file).Length);
 
             sm.Dispose();
             return 0;

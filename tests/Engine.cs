@@ -69,7 +69,7 @@ namespace r2SmControl.Tests
         }
 
         /// <summary>A report file with this text, opened as a dictation (its WAV beside it) and activated.</summary>
-        public WordReport Open(string text, string alias = "R1", bool openNew = true, decimal statusKey = 1)
+        public WordReport Open(string text, string alias = "R1", bool openNew = true, decimal statusKey = 1, Action beforeComplete = null)
         {
             string wav = Path.Combine(Folder, alias + ".wav");
             File.WriteAllText(Path.ChangeExtension(wav, ".doc"), text);
@@ -77,6 +77,8 @@ namespace r2SmControl.Tests
                 Sm.openNew(wav, alias);
             else
                 Sm.open(wav, alias);
+            if (beforeComplete != null)
+                beforeComplete();
             Report = new WordReport(Path.ChangeExtension(wav, ".doc"));
             Sm.ReportingSystem = Report;
             Sm.ActivateDictation(alias, statusKey, "DOC");

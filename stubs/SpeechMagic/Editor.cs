@@ -125,12 +125,14 @@ namespace SpeechMagic.InterActive.Editor.TextInterface
             return true;
         }
 
-        /// <summary>Writes text at the cursor over the selection, a space apart from a word before it; gives where it stands.</summary>
+        /// <summary>Writes text at the cursor over the selection, a space apart from the words around it; gives where it stands.</summary>
         internal int Insert(string text, out int length)
         {
-            int start = Box.SelectionStart;
+            int start = Box.SelectionStart, end = start + Box.SelectionLength;
             if (start > 0 && text.Length > 0 && !char.IsWhiteSpace(Box.Text[start - 1]) && Box.Text[start - 1] != '[')
                 text = " " + text;
+            if (end < Box.TextLength && text.Length > 0 && char.IsLetterOrDigit(Box.Text[end]))
+                text = text + " ";
             Box.SelectedText = text;
             Box.Select(start + text.Length, 0);
             length = text.Length;

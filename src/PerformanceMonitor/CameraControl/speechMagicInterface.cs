@@ -2105,6 +2105,9 @@ namespace Velneto.RISr2.r2SmControl
 
         public void SaveAs(string fileName)
         {
+            Logger.Log(123552, "SaveAs fileName=" + fileName);
+            RetrieveFileNames(fileName, mAlias);
+            save(fileName, mAlias);
         }
 
         #region SpeechMagic Profile and Grammar Load
