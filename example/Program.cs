@@ -1,9 +1,11 @@
 // The RIS client's part, in short: start SpeechMagic for a user with the sample profile and
 // grammars beside this program, print what it loaded, then dictate a report in the Word stand-in
-// from a recording (a WAV with its transcript), save it and print what was written.
+// from a recording (a WAV with its transcript), move on by a spoken command, save it and print
+// what was written.
 using System;
 using System.IO;
 using System.Windows.Forms;
+using Velneto.RISr2.DictationControl;
 using Velneto.RISr2.r2Common.Reporting;
 using Velneto.RISr2.r2SmControl;
 using WordProxy;
@@ -49,6 +51,13 @@ namespace r2SmControl.Example
             sm.RecordFromFile(Path.Combine(here, "report", "dictation.wav"));
             sm.stop("CHEST1");
             Console.WriteLine("Recorded {0} ms of audio.", sm.getStreamLength("CHEST1"));
+
+            speechMagicInterface.MoveToFieldEvent += forward => { };
+            speechMagicInterface.ShowCommandEvent += command => Console.WriteLine("Spoken command: " + command);
+            sm.SetActiveRecognizer(Recognizer.Command);
+            sm.RecordFromFile(Path.Combine(here, "report", "next_field.wav"));
+            RichTextBox box = (RichTextBox)report.Document;
+            Console.WriteLine("The cursor is now in the field [{0}] at {1}.", box.SelectedText, box.SelectionStart);
 
             sm.save("", "CHEST1");
             sm.close("CHEST1");

@@ -50,6 +50,7 @@ namespace SpeechMagic.Interop.SmIaCore
         public const int WarningTooLoud = -2144206742;
         public const int WarningTooNoisy = -2144206743;
         public const int WarningTooQuiet = -2144206741;
+        public const int ErrorUnreadableAudio = -2144206700;
 
         /// <summary>The session created last: the shared SmAudio device works on its document.</summary>
         internal static SessionClass Current;
@@ -183,7 +184,17 @@ namespace SpeechMagic.Interop.SmIaCore
         /// <summary>Records a WAV file as if it were spoken: the words of its transcript are heard.</summary>
         public void RecordFromFile(string wavFile)
         {
-            Wave wave = Wave.Read(wavFile);
+            Wave wave;
+            try
+            {
+                wave = Wave.Read(wavFile);
+            }
+            catch (System.IO.InvalidDataException)
+            {
+                if (OnError != null)
+                    OnError(ErrorUnreadableAudio);
+                return;
+            }
             string transcriptFile = wavFile + ".txt";
             string heard = System.IO.File.Exists(transcriptFile) ? System.IO.File.ReadAllText(transcriptFile).Trim() : "";
             bool startHere = mState != SessionState.sstRecording;

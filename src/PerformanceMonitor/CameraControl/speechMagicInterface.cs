@@ -2847,7 +2847,7 @@ namespace Velneto.RISr2.r2SmControl
                     break;
 
                 case cmdId_Backspace:
-                    SendKeysEvent(@"{UP}");
+                    SendKeysEvent(@"{BACKSPACE}");
                     break;
 
                 case cmdId_UpArrow:
