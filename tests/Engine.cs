@@ -129,8 +129,8 @@ namespace r2SmControl.Tests
             get { return string.Join("\n", sLog.GetEvents().Select(e => e.RenderedMessage)); }
         }
 
-        /// <summary>Runs an action that shows modal dialogs, closing each; gives how many were shown.</summary>
-        public static int ClosingDialogs(Action action)
+        /// <summary>Runs an action that shows modal dialogs, answering each (by default closing it); gives how many were shown.</summary>
+        public static int ClosingDialogs(Action action, Action<Form> answer = null)
         {
             int shown = 0;
             int before = Application.OpenForms.Count;
@@ -141,7 +141,11 @@ namespace r2SmControl.Tests
                     if (Application.OpenForms.Count > before)
                     {
                         shown++;
-                        Application.OpenForms[Application.OpenForms.Count - 1].Close();
+                        Form dialog = Application.OpenForms[Application.OpenForms.Count - 1];
+                        if (answer != null)
+                            answer(dialog);
+                        else
+                            dialog.Close();
                     }
                 };
                 timer.Start();

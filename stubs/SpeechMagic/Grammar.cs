@@ -240,7 +240,7 @@ namespace SpeechMagic.Interop.SmIaCore
                 return w < words.Length && words[w] == token && Match(grammar, pattern, p + 1, words, w + 1, match);
 
             string name = token.Trim('<', '>');
-            GrammarSymbol symbol = grammar.Symbols.Find(s => string.Equals(s.Name, name, StringComparison.OrdinalIgnoreCase));
+            GrammarSymbol symbol = grammar.Symbols.Find(s => s.Kind != SymbolKind.Concept && string.Equals(s.Name, name, StringComparison.OrdinalIgnoreCase));
             if (symbol == null)
                 return false;
             if (symbol.Kind == SymbolKind.Category)
