@@ -114,7 +114,7 @@ namespace r2SmControl.Tests
             Assert.Equal(Recognizer.Spelling, engine.Sm.ActiveRecognizer);
             int managed = 0;
             engine.Sm.OnPersonalLexiconManagerEnd += (s, e) => managed++;
-            Assert.True(Engine.WaitFor(() => { engine.Sm.RunPersonalLexiconManager(); return managed > 0; }));
+            Assert.True(Engine.WaitFor(() => { if (managed == 0) engine.Sm.RunPersonalLexiconManager(); return managed > 0; }));
         }
 
         [Fact]
