@@ -325,28 +325,33 @@ namespace SpeechMagic.Interop.SmIaCore
         }
     }
 
-    internal class SpeechAccuracyTrainer : ISpeechAccuracyTrainer
+    /// <summary>A part of the SDK that is opened for a user before it runs.</summary>
+    internal abstract class UserTool
     {
-        private readonly SessionClass mSession;
-        private bool mOpen;
-
-        public SpeechAccuracyTrainer(SessionClass session)
-        {
-            mSession = session;
-        }
+        protected bool mOpen;
 
         public bool DisplayShareButton { get; set; } = true;
 
         public void Open(string user, ref SInputChannel inputChannel, LanguageId language, string context, string spellLexiconLanguage, string reserved1, string reserved2)
         {
             if (string.IsNullOrEmpty(user))
-                throw new ArgumentException("The trainer is opened for a user.");
+                throw new ArgumentException("It is opened for a user.");
             mOpen = true;
         }
 
         public void Close()
         {
             mOpen = false;
+        }
+    }
+
+    internal class SpeechAccuracyTrainer : UserTool, ISpeechAccuracyTrainer
+    {
+        private readonly SessionClass mSession;
+
+        public SpeechAccuracyTrainer(SessionClass session)
+        {
+            mSession = session;
         }
 
         /// <summary>Possible in dictation with a dictated word selected.</summary>
@@ -370,24 +375,8 @@ namespace SpeechMagic.Interop.SmIaCore
         }
     }
 
-    internal class PersonalLexiconManager : IPersonalLexiconManager
+    internal class PersonalLexiconManager : UserTool, IPersonalLexiconManager
     {
-        private bool mOpen;
-
-        public bool DisplayShareButton { get; set; } = true;
-
-        public void Open(string user, ref SInputChannel inputChannel, LanguageId language, string context, string spellLexiconLanguage, string reserved1, string reserved2)
-        {
-            if (string.IsNullOrEmpty(user))
-                throw new ArgumentException("The lexicon manager is opened for a user.");
-            mOpen = true;
-        }
-
-        public void Close()
-        {
-            mOpen = false;
-        }
-
         /// <summary>Runs without a window and leaves the lexicon as it was.</summary>
         public void Manage(int hwndParent)
         {

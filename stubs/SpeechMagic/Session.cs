@@ -57,7 +57,6 @@ namespace SpeechMagic.Interop.SmIaCore
 
         private SessionState mState = SessionState.sstStopped;
         private IRecognizer mActiveRecognizer;
-        private bool mPlayed;
 
         public SessionClass()
         {
