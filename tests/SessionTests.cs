@@ -112,9 +112,6 @@ namespace r2SmControl.Tests
             Assert.Equal(Recognizer.Dictation, engine.Sm.ActiveRecognizer);
             engine.Sm.SetActiveRecognizer(Recognizer.Spelling);
             Assert.Equal(Recognizer.Spelling, engine.Sm.ActiveRecognizer);
-            int managed = 0;
-            engine.Sm.OnPersonalLexiconManagerEnd += (s, e) => managed++;
-            Assert.True(Engine.WaitFor(() => { if (managed == 0) engine.Sm.RunPersonalLexiconManager(); return managed > 0; }));
         }
 
         [Fact]

@@ -52,8 +52,6 @@ namespace SpeechMagic.Interop.SmIaCore
             set { mPosition = Math.Max(0, Math.Min(value, AudioFileLength)); }
         }
 
-        internal IEnumerable<Segment> Segments { get { return mSegments; } }
-
         public void Open(ITextDocument textDocument, string temporaryStoragePath)
         {
             Text = (TextDocument)textDocument;
@@ -81,8 +79,6 @@ namespace SpeechMagic.Interop.SmIaCore
         /// <summary>Writes the words heard at the text cursor and appends their audio.</summary>
         internal void Dictate(string heard, Wave wave)
         {
-            if (Locked)
-                throw new InvalidOperationException("The document is locked.");
             int length;
             int start = Text.Insert(string.Join(" ", heard.Split((char[])null, StringSplitOptions.RemoveEmptyEntries)), out length);
             ShiftText(start, length);

@@ -48,7 +48,7 @@ namespace SpeechMagic.InterActive.Editor.TextInterface
 {
     public enum AreaType { atJumpPoint }
     public enum Direction { Forward, Backward }
-    public enum CursorPosition { cpUp, cpDown }
+    public enum CursorPosition { cpUp }
 
     public interface ISplitInfo { }
     public interface IDeletionInfo { }
@@ -66,7 +66,6 @@ namespace SpeechMagic.InterActive.Editor.TextInterface
 
     public interface IAreaCollection : IEnumerable
     {
-        int Count { get; }
     }
 
     public interface IVisualisationGuard
@@ -229,7 +228,6 @@ namespace SpeechMagic.InterActive.Editor.TextInterface
         {
             private readonly List<Area> mAreas;
             public AreaCollection(List<Area> areas) { mAreas = areas; }
-            public int Count { get { return mAreas.Count; } }
             public IEnumerator GetEnumerator() { return mAreas.GetEnumerator(); }
         }
     }

@@ -34,15 +34,14 @@ namespace SpeechMagic.Interop.SmIaCore
     internal class Grammar
     {
         public string Name;
-        public string File;
         public bool Active = true;
         public List<GrammarSymbol> Symbols = new List<GrammarSymbol>();
 
         public static Grammar Read(string file)
         {
-            Grammar grammar = new Grammar { Name = Path.GetFileNameWithoutExtension(file), File = file };
+            Grammar grammar = new Grammar { Name = Path.GetFileNameWithoutExtension(file) };
             GrammarSymbol symbol = null;
-            foreach (string raw in System.IO.File.ReadAllLines(file))
+            foreach (string raw in File.ReadAllLines(file))
             {
                 string line = raw.Trim();
                 if (line.Length == 0 || line.StartsWith("#"))

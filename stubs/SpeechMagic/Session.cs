@@ -247,14 +247,12 @@ namespace SpeechMagic.Interop.SmIaCore
     internal abstract class RecognizerBase : IRecognizer
     {
         internal readonly GrammarContainer Container = new GrammarContainer();
-        public string User;
         public IGrammarContainer GrammarContainer { get { return Container; } }
 
         protected void Open(string user, string[] grammars)
         {
             if (string.IsNullOrEmpty(user))
                 throw new ArgumentException("A recognizer is opened for a user.");
-            User = user;
             Container.Load(grammars ?? new string[0]);
         }
 
