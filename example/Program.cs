@@ -50,6 +50,8 @@ namespace r2SmControl.Example
             sm.record("CHEST1");
             sm.RecordFromFile(Path.Combine(here, "report", "dictation.wav"));
             sm.stop("CHEST1");
+            while (!sm.isStopped())
+                Application.DoEvents(); //the engine reports the stop through the message loop
             Console.WriteLine("Recorded {0} ms of audio.", sm.getStreamLength("CHEST1"));
 
             speechMagicInterface.MoveToFieldEvent += forward => { };

@@ -136,7 +136,7 @@ namespace r2SmControl.Tests
             Assert.Equal(1, lengthChanges);
             engine.Sm.record("R1");
             engine.Sm.RecordFromFile(engine.Wav("microphone off"));
-            Assert.True(engine.Sm.isStopped());
+            engine.WaitForStop();
         }
 
         [Fact]
@@ -228,10 +228,12 @@ namespace r2SmControl.Tests
             engine.Sm.rewind("R1");
             engine.Sm.record("R1");
             engine.Sm.stop("R1");
+            engine.WaitForStop();
             engine.Sm.VORLevel = 5;
             engine.Sm.play("R1");
             engine.Sm.record("R1");
             engine.Sm.stop("R1");
+            engine.WaitForStop();
 
             Assert.Equal("seek", events[0]);
             Assert.Equal(new[] { "record", "play" }, events.Where(e => e != "seek"));
@@ -250,21 +252,27 @@ namespace r2SmControl.Tests
             engine.Say("three");
 
             engine.Sm.ScratchThat();
+            engine.WaitForStop();
             engine.Sm.ScratchThat();
+            engine.WaitForStop();
             Assert.Equal("Findings: [one] Impression: [y]", engine.Box.Text);
             engine.Sm.UndoScratch();
+            engine.WaitForStop();
             Assert.Equal("Findings: [one two] Impression: [y]", engine.Box.Text);
             engine.Sm.record("R1");
             engine.Sm.MoveToField(true);
             engine.Sm.stop("R1");
+            engine.WaitForStop();
             Assert.Equal("y", engine.Box.SelectedText);
             engine.Sm.MoveToField(false);
+            engine.WaitForStop();
             Assert.Equal("one two", engine.Box.SelectedText);
             engine.Sm.MoveToEndOfField();
+            engine.WaitForStop();
             Assert.Equal(18, engine.Box.SelectionStart);
             engine.Sm.MoveToStartOfField();
+            engine.WaitForStop();
             Assert.Equal(11, engine.Box.SelectionStart);
-            Assert.True(engine.Sm.isStopped());
         }
 
         [Fact]
@@ -278,7 +286,7 @@ namespace r2SmControl.Tests
             Assert.True(engine.Sm.IsRecording());
             engine.Sm.RecordFromFile(engine.Wav("next report"));
             PeripheralControl.RecordReleased();
-            Assert.True(engine.Sm.isStopped());
+            engine.WaitForStop();
             Assert.Equal(1, nextReports);
 
             engine.Open("");

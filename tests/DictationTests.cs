@@ -117,7 +117,7 @@ namespace r2SmControl.Tests
 
             engine.Sm.ActivateDictation("R1", 1, "DOC");
 
-            Assert.True(engine.Sm.isStopped());
+            engine.WaitForStop();
             Assert.Equal(500, engine.Sm.getStreamPosition("R1"));
             engine.Sm.DeactivateDictation();
             Assert.False(engine.Sm.isDirty("R1"));
@@ -179,19 +179,30 @@ namespace r2SmControl.Tests
         }
 
         [Fact]
-        public void PendingCloseAndSwitchRunOnTheStop()
+        public void PendingWindingSwitchAndCloseRunOnTheStop()
         {
             Engine engine = Engine.Start();
             engine.Open(Template);
-            engine.Say("clear lungs");
+            engine.Sm.record("R1");
+            engine.Sm.RecordFromFile(engine.Wav("clear lungs", 900));
+            engine.Sm.rewind("R1");
+            engine.WaitForStop();
+            Assert.Equal(0, engine.Sm.getStreamPosition("R1"));
+            engine.Sm.record("R1");
+            engine.Sm.RecordFromFile(engine.Wav("today", 200));
+            engine.Sm.fastForward("R1");
+            engine.WaitForStop();
+            Assert.Equal(1100, engine.Sm.getStreamPosition("R1"));
+            Assert.Contains("fastForward exit.", Engine.Log);
 
             engine.Sm.record("R1");
             engine.Sm.SetActiveRecognizer(Recognizer.Command);
+            engine.WaitForStop();
             Assert.Equal(Recognizer.Command, engine.Sm.ActiveRecognizer);
             engine.Sm.record("R1");
             engine.Sm.close("R1");
 
-            Assert.True(engine.Sm.isStopped());
+            engine.WaitForStop();
             Assert.Equal(0, engine.Sm.getStreamLength("R1"));
             Assert.Contains("close pending.", Engine.Log);
         }
@@ -216,6 +227,7 @@ namespace r2SmControl.Tests
             Assert.Equal(" two", engine.Box.Text.Substring(engine.Box.SelectionStart, 4));
             engine.Sm.fastForward("R1");
             Assert.Equal(800, engine.Sm.getStreamPosition("R1"));
+            Assert.Equal(new[] { true, true }, engine.Sm.DependencyCheck());
             engine.Sm.delete("R1", 100, 300);
             Assert.Equal(600, engine.Sm.getStreamLength("R1"));
             engine.Sm.overwrite("R1");
@@ -230,13 +242,18 @@ namespace r2SmControl.Tests
         public void ClearDeletesTheDictationToTheEnd()
         {
             Engine engine = Engine.Start();
-            engine.Open("Findings: [x]");
-            engine.Say("one two");
+            engine.Open("Findings: [findings] Impression: [impression]");
+            engine.Box.Select(34, 10);
+            engine.Say("no acute disease");
+            engine.Box.Select(11, 8);
+            engine.Say("clear lungs");
 
+            engine.Sm.seekToPos(0, "R1");
+            Assert.Equal(37, engine.Box.SelectionStart);
             engine.Sm.clear("R1");
 
             Assert.Equal(0, engine.Sm.getStreamLength("R1"));
-            Assert.Equal("Findings: [", engine.Box.Text);
+            Assert.Equal("Findings: [clear lungs] Impression: [", engine.Box.Text);
         }
 
         [Fact]
@@ -305,13 +322,16 @@ namespace r2SmControl.Tests
             Engine engine = Engine.Start();
             engine.Open(Template);
             engine.Say("one");
-            engine.Say("two");
+            engine.Sm.RecordFromFile(engine.Wav("two", 100));
+            engine.Say("three");
             engine.Sm.ScratchThat();
+            engine.WaitForStop();
+            engine.Sm.delete("R1", 100, 300);
             engine.Sm.save("", "R1");
 
             engine.Sm.CleanWaveFile(File(engine, "R1.srr"), File(engine, "R1.wav"), File(engine, "clean.wav"));
 
-            Assert.Equal(44 + 500 * 32, new FileInfo(File(engine, "clean.wav")).Length);
+            Assert.Equal(44 + 400 * 32, new FileInfo(File(engine, "clean.wav")).Length);
         }
     }
 }

@@ -42,6 +42,7 @@ namespace r2SmControl.Tests
             ReportingSettings.ReportingGrammarPath = Path.Combine(ExampleFolder, "grammars") + Path.DirectorySeparatorChar;
             ReportingSettings.ReportingSMUserCachePath = Path.Combine(engine.Folder, "cache");
             SpeechMagic.InterActive.DataSync.Client.ServerRoot = Path.Combine(engine.Folder, "servers");
+            Directory.CreateDirectory(Path.Combine(engine.Folder, "servers", "localhost_80")); //the configured sync server, reachable
             Velneto.RISr2.r2Common.Login.AuthorizationManager.CurrentUserRights.Clear();
             speechMagicInterface.getInstance().CleanUp();
             foreach (FieldInfo field in typeof(speechMagicInterface).GetFields(BindingFlags.Static | BindingFlags.NonPublic)
@@ -112,6 +113,13 @@ namespace r2SmControl.Tests
         public void Say(string words)
         {
             Sm.RecordFromFile(Wav(words));
+        }
+
+        /// <summary>Waits for the engine to report a stop, pumping messages as the RIS client's message loop does.</summary>
+        public void WaitForStop()
+        {
+            if (!WaitFor(Sm.isStopped))
+                throw new TimeoutException("The engine did not report the stop.");
         }
 
         public static void ClearLog()

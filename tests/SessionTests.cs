@@ -56,7 +56,7 @@ namespace r2SmControl.Tests
             PeripheralControl.RecordReleased();
 
             Assert.Equal(1, recordings);
-            Assert.True(sm.isStopped());
+            Assert.True(Engine.WaitFor(sm.isStopped));
         }
 
         [Fact]
@@ -72,6 +72,7 @@ namespace r2SmControl.Tests
             engine.Sm.record("R1");
             Assert.True(engine.Sm.IsRecording());
             engine.Sm.stop("R1");
+            engine.WaitForStop();
 
             Assert.Equal(new[] { RecordingState.Recording, RecordingState.Stopping, RecordingState.Stopped }, states.ToArray());
             Assert.Equal(1, stops);
@@ -148,6 +149,7 @@ namespace r2SmControl.Tests
             Assert.Equal(7, engine.Sm.WindingSpeed);
             Assert.True(Engine.WaitFor(() => { lock (levels) return levels.Any(l => l[0] > 0 && l[1] == 5); }));
             engine.Sm.stop("R1");
+            engine.WaitForStop();
             lock (levels) Assert.Equal(new[] { 0, 0 }, levels.Last());
         }
 
@@ -159,12 +161,16 @@ namespace r2SmControl.Tests
             speechMagicInterface.AudioWizardCompleteEvent += (s, e) => wizards++;
             engine.Sm.initialize();
             engine.Sm.InitRecognizers();
+            engine.Sm.InputMasterVolume = 60;
+            engine.Sm.InputChannelVolume = 40;
             engine.Sm.InitAudio();
             Assert.Equal(0, wizards);
 
             AuthorizationManager.CurrentUserRights.Add("UI.Navigation.MenuItems.Tools.AudioWizard");
             engine.Sm.InitAudio();
             Assert.Equal(1, wizards);
+            Assert.Equal(60, engine.Sm.InputMasterVolume);
+            Assert.Equal(40, engine.Sm.InputChannelVolume);
         }
 
         [Fact]
@@ -185,6 +191,7 @@ namespace r2SmControl.Tests
 
             engine.Sm.record("R1");
             engine.Sm.StartAudioWizard();
+            engine.WaitForStop();
 
             Assert.Equal(new[] { "start open=True", "recording=False", "complete open=False" }, events);
             Assert.Equal(60, engine.Sm.InputMasterVolume);

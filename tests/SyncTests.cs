@@ -43,7 +43,9 @@ namespace r2SmControl.Tests
             try
             {
                 Assert.False(HighLevelSyncClient.DownloadUserProfile(Engine.User, new SInputChannel(), "Radiology"));
-                Assert.True(Directory.Exists(Server("https_localhost_443")));
+                Assert.Contains("Error code: ServerNotReachable", Engine.Log);
+                OnServer("https_localhost_443", Engine.User);
+                Assert.True(HighLevelSyncClient.DownloadUserProfile(Engine.User, new SInputChannel(), "Radiology"));
             }
             finally
             {
@@ -99,6 +101,28 @@ namespace r2SmControl.Tests
             string dropBox = engine.Folder + @"\SM Adaptation\";
             Assert.True(Directory.Exists(dropBox));
             Assert.True(Engine.WaitFor(() => !new[] { "R1_adpt.srr", "R1_adpt.wav", "R1_adpt.doc" }.Any(f => File.Exists(dropBox + f))));
+        }
+
+        [Fact]
+        public void AdaptationDataWaitsInTheCacheWhileTheServerIsUnreachable()
+        {
+            Engine engine = Engine.Start();
+            engine.Open("Findings: [x]");
+            engine.Say("clear");
+            engine.Sm.save("", "R1");
+            Directory.Delete(Server("localhost_80"));
+            Assert.False(engine.Sm.SynchronizeCache(""));
+
+            engine.Sm.RegisterForAdaptation("R1");
+
+            string queued = Path.Combine(ReportingSettings.ReportingSMUserCachePath, "adaptation");
+            Assert.True(Engine.WaitFor(() => Engine.Log.Contains("Unable to register for adaptation")));
+            Assert.Equal(3, Directory.GetFiles(Directory.GetDirectories(queued).Single()).Length);
+            Assert.False(Directory.Exists(Server("localhost_80")));
+            Directory.CreateDirectory(Server("localhost_80"));
+            Assert.True(engine.Sm.SynchronizeCache(""));
+            Assert.Equal(3, Directory.GetFiles(Directory.GetDirectories(Path.Combine(Server("localhost_80"), "adaptation")).Single()).Length);
+            Assert.Empty(Directory.GetDirectories(queued));
         }
 
         [Fact]

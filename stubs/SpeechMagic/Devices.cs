@@ -18,7 +18,7 @@ namespace SpeechMagic.Interop.SmXAudioLib
         void DeleteFromTo(int from, int to);
     }
 
-    /// <summary>The workstation's audio device; it works on the active document of the current session.</summary>
+    /// <summary>The workstation's audio device; it works on the active document of the session whose document was activated last.</summary>
     public class SmAudioClass : SmAudio
     {
         public int GlobalTone { get; set; }

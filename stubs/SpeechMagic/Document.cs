@@ -80,8 +80,7 @@ namespace SpeechMagic.Interop.SmIaCore
         internal void Dictate(string heard, Wave wave)
         {
             int length;
-            int start = Text.Insert(string.Join(" ", heard.Split((char[])null, StringSplitOptions.RemoveEmptyEntries)), out length);
-            ShiftText(start, length);
+            int start = Write(string.Join(" ", heard.Split((char[])null, StringSplitOptions.RemoveEmptyEntries)), out length);
             Segment segment = new Segment { TextStart = start, TextLength = length, Text = Text.Box.Text.Substring(start, length), AudioStart = AudioFileLength };
             AppendAudio(wave);
             segment.AudioEnd = AudioFileLength;
@@ -99,13 +98,22 @@ namespace SpeechMagic.Interop.SmIaCore
             mPosition = AudioFileLength;
         }
 
+        /// <summary>Writes text over the selection; the later pieces move by the net change.</summary>
+        private int Write(string text, out int length)
+        {
+            int replaced = Text.Box.SelectionLength;
+            int start = Text.Insert(text, out length);
+            ShiftText(start + replaced, length - replaced);
+            return start;
+        }
+
         private void ShiftText(int from, int delta)
         {
             foreach (Segment s in mSegments.Where(s => s.TextStart >= from))
                 s.TextStart += delta;
         }
 
-        /// <summary>Cuts the audio between two positions; the pieces of text linked to it lose their link.</summary>
+        /// <summary>Cuts the audio between two positions; the pieces of text linked only to it lose their link, the others their cut part.</summary>
         internal void DeleteAudio(int from, int to)
         {
             from = Math.Max(0, from);
@@ -114,15 +122,14 @@ namespace SpeechMagic.Interop.SmIaCore
                 return;
             int fromByte = mAudio.Bytes(from), toByte = mAudio.Bytes(to);
             mAudio.Data = mAudio.Data.Take(fromByte).Concat(mAudio.Data.Skip(toByte)).ToArray();
-            int cut = to - from;
+            Func<int, int> cut = p => p <= from ? p : Math.Max(from, p - (to - from));
             mSegments.RemoveAll(s => s.AudioStart >= from && s.AudioEnd <= to);
-            foreach (Segment s in mSegments.Where(s => s.AudioStart >= to))
+            foreach (Segment s in mSegments)
             {
-                s.AudioStart -= cut;
-                s.AudioEnd -= cut;
+                s.AudioStart = cut(s.AudioStart);
+                s.AudioEnd = cut(s.AudioEnd);
             }
-            if (mPosition > from)
-                mPosition = Math.Max(from, mPosition - cut);
+            mPosition = cut(mPosition);
         }
 
         private void Remove(Segment segment)
@@ -215,8 +222,7 @@ namespace SpeechMagic.Interop.SmIaCore
         public void InsertAutotextFromString(string text)
         {
             int length;
-            int start = Text.Insert(text, out length);
-            ShiftText(start, length);
+            Write(text, out length);
         }
 
         /// <summary>The dictated pieces of text that the selection touches.</summary>

@@ -1,7 +1,8 @@
 // Stand-in for the SpeechMagic InterActive speech engine, SpeechMagic.Interop.SmIaCore (see README.md).
-// The engine is not rebuilt: events fire synchronously on the caller's thread, and the engine
-// "hears" what a recording is: RecordFromFile(wav) takes the words of the transcript beside the
-// WAV (<wav>.txt). Words that are a command of the active recognizer's active grammars raise
+// The engine is not rebuilt: events fire on the caller's thread; a stop that Stop() asks for is
+// reported (sstStopped) after it returns, through the thread's WinForms message loop, as a COM
+// event arrives. The engine "hears" what a recording is: RecordFromFile(wav) takes the words of
+// the transcript beside the WAV (<wav>.txt). Words that are a command of the active recognizer's active grammars raise
 // OnCommand (dictation grammars hold commands too, e.g. named fields); with a dictation recognizer
 // active other words are written into the active document's text at the cursor, with their audio.
 using System;
@@ -52,15 +53,18 @@ namespace SpeechMagic.Interop.SmIaCore
         public const int WarningTooQuiet = -2144206741;
         public const int ErrorUnreadableAudio = -2144206700;
 
-        /// <summary>The session created last: the shared SmAudio device works on its document.</summary>
+        /// <summary>The session whose document was activated last: the shared SmAudio device works on it.</summary>
         internal static SessionClass Current;
 
         private SessionState mState = SessionState.sstStopped;
         private IRecognizer mActiveRecognizer;
+        private IDocument mActiveDocument;
+        private readonly System.Windows.Forms.Control mEvents = new System.Windows.Forms.Control();
 
         public SessionClass()
         {
-            Current = this;
+            //the engine's events reach the thread that created the session through its message loop
+            IntPtr handle = mEvents.Handle;
         }
 
         public event _ISessionEvents_OnCommandEventHandler OnCommand;
@@ -72,13 +76,23 @@ namespace SpeechMagic.Interop.SmIaCore
         public event _ISessionEvents_OnNonVocalCommandEventHandler OnNonVocalCommand;
 
         public SessionState State { get { return mState; } }
-        public IDocument ActiveDocument { get; set; }
         public DocumentEditMode DocumentEditMode { get; set; }
         public int VORLevel { get; set; }
         public int WindingSpeed { get; set; }
         public bool AcousticFeedback { get; set; }
         public int AutoBackspaceInterval { get; set; }
         public int SignalLevel { get; private set; }
+
+        public IDocument ActiveDocument
+        {
+            get { return mActiveDocument; }
+            set
+            {
+                mActiveDocument = value;
+                if (value != null)
+                    Current = this;
+            }
+        }
 
         public IRecognizer ActiveRecognizer
         {
@@ -107,6 +121,7 @@ namespace SpeechMagic.Interop.SmIaCore
         public void Close()
         {
             Stop();
+            Stopped();
             ActiveDocument = null;
             ActiveRecognizer = null;
         }
@@ -137,6 +152,14 @@ namespace SpeechMagic.Interop.SmIaCore
             if (mState != SessionState.sstRecording && mState != SessionState.sstPlaying)
                 return;
             SetState(SessionState.sstStopping);
+            mEvents.BeginInvoke(new Action(Stopped));
+        }
+
+        /// <summary>The end of the stop, reported after Stop() has returned.</summary>
+        private void Stopped()
+        {
+            if (mState != SessionState.sstStopping)
+                return;
             SetAudioState(VORLevel > 0 ? AudioState.stVORStop : AudioState.stInactive);
             SetState(SessionState.sstStopped);
         }
@@ -180,7 +203,7 @@ namespace SpeechMagic.Interop.SmIaCore
                 OnNonVocalCommand(commandIdentifier);
         }
 
-        /// <summary>Records a WAV file as if it were spoken: the words of its transcript are heard.</summary>
+        /// <summary>Records a WAV file as if it were spoken: the words of its transcript are heard; a recording it starts ends at once.</summary>
         public void RecordFromFile(string wavFile)
         {
             Wave wave;
@@ -206,7 +229,10 @@ namespace SpeechMagic.Interop.SmIaCore
             finally
             {
                 if (startHere)
+                {
                     Stop();
+                    Stopped();
+                }
             }
         }
 

@@ -3,6 +3,7 @@
 // A user's profile is <folder>/users/<user>/ (profile.txt: language and input channel); adaptation
 // data waits in <cache>/adaptation/<job>/ and is uploaded to <server>/adaptation/<job>/.
 // The server's folder is <ServerRoot>/<address, ':' and '/' made '_'>; contexts are shared by all users.
+// A server is reachable only where its folder exists; adaptation data waits in the cache till then.
 using System;
 using System.IO;
 using System.Linq;
@@ -10,7 +11,7 @@ using SpeechMagic.Interop.SmIa;
 
 namespace SpeechMagic.InterActive.DataSync
 {
-    public enum DataSyncError { ClientNotOpen, UserNotFound, FileNotFound }
+    public enum DataSyncError { ClientNotOpen, ServerNotReachable, UserNotFound, FileNotFound }
 
     public class DataSyncException : Exception
     {
@@ -35,14 +36,13 @@ namespace SpeechMagic.InterActive.DataSync
         {
             mServer = Path.Combine(ServerRoot, servers[0].Replace("://", "_").Replace(':', '_').Replace('/', '_'));
             mCache = cachePath;
-            Directory.CreateDirectory(mServer);
             Directory.CreateDirectory(mCache);
         }
 
         /// <summary>Downloads the user's profile from the server into the cache.</summary>
         public void Synchronize(string user, SInputChannel inputChannel, string context)
         {
-            string source = Path.Combine(Open(), "users", user);
+            string source = Path.Combine(Reach(), "users", user);
             if (!Directory.Exists(source))
                 throw new DataSyncException(DataSyncError.UserNotFound, "The server holds no user " + user);
             UserCache.Copy(source, Path.Combine(mCache, "users", user));
@@ -64,7 +64,7 @@ namespace SpeechMagic.InterActive.DataSync
         /// <summary>Uploads the registered adaptation data to the server.</summary>
         public void SynchronizeAdaptationData()
         {
-            string server = Open();
+            string server = Reach();
             string registered = Path.Combine(mCache, "adaptation");
             if (!Directory.Exists(registered))
                 return;
@@ -84,6 +84,13 @@ namespace SpeechMagic.InterActive.DataSync
         {
             if (mServer == null)
                 throw new DataSyncException(DataSyncError.ClientNotOpen, "The client is not open.");
+            return mServer;
+        }
+
+        private string Reach()
+        {
+            if (!Directory.Exists(Open()))
+                throw new DataSyncException(DataSyncError.ServerNotReachable, "The server is not reachable: " + mServer);
             return mServer;
         }
     }

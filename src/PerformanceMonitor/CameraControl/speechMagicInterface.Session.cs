@@ -61,8 +61,6 @@ namespace Velneto.RISr2.r2SmControl
                     StartAudioWizardEvent(this, EventArgs.Empty);
                 }
                 AudioWizard.Run(MainHelper.GetMainWindowHandler());
-                InputMasterVolume = AudioWizard.InVolumeMaster;
-                InputChannelVolume = AudioWizard.InVolumeChannel;
             }
             catch (Exception ex)
             {
