@@ -50,7 +50,7 @@ namespace r2SmControl.Example
             sm.record("CHEST1");
             sm.RecordFromFile(Path.Combine(here, "report", "dictation.wav"));
             sm.stop("CHEST1");
-            while (!sm.isStopped())
+            while (sm.RecordingState != RecordingState.Stopped)
                 Application.DoEvents(); //the engine reports the stop through the message loop
             Console.WriteLine("Recorded {0} ms of audio.", sm.getStreamLength("CHEST1"));
 

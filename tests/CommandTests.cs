@@ -252,7 +252,6 @@ namespace r2SmControl.Tests
             engine.Say("three");
 
             engine.Sm.ScratchThat();
-            engine.WaitForStop();
             engine.Sm.ScratchThat();
             engine.WaitForStop();
             Assert.Equal("Findings: [one] Impression: [y]", engine.Box.Text);

@@ -52,6 +52,24 @@ namespace r2SmControl.Tests
         }
 
         [Fact]
+        public void SaveWhileRecordingStopsFirstAndKeepsBothPieces()
+        {
+            Engine engine = Engine.Start();
+            engine.Open(Template);
+            engine.Sm.record("R1");
+            engine.Sm.RecordFromFile(engine.Wav("clear", 400));
+            engine.Sm.stop("R1");
+            engine.Sm.record("R1");
+            engine.Sm.RecordFromFile(engine.Wav("lungs", 300));
+
+            engine.Sm.save("", "R1");
+
+            Assert.True(engine.Sm.isStopped());
+            Assert.Equal(44 + 700 * 32, new FileInfo(File(engine, "R1.wav")).Length);
+            Assert.Equal("Findings: [clear lungs] Impression: [normal]", System.IO.File.ReadAllText(File(engine, "R1.doc")));
+        }
+
+        [Fact]
         public void RichTextDictationsUseTheirOwnFileNames()
         {
             Engine engine = Engine.Start();

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using log4net.Appender;
+using Velneto.RISr2.DictationControl;
 using Velneto.RISr2.r2Common.Reporting;
 using Velneto.RISr2.r2SmControl;
 using WordProxy;
@@ -118,7 +119,7 @@ namespace r2SmControl.Tests
         /// <summary>Waits for the engine to report a stop, pumping messages as the RIS client's message loop does.</summary>
         public void WaitForStop()
         {
-            if (!WaitFor(Sm.isStopped))
+            if (!WaitFor(() => Sm.RecordingState == RecordingState.Stopped))
                 throw new TimeoutException("The engine did not report the stop.");
         }
 

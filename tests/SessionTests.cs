@@ -56,7 +56,7 @@ namespace r2SmControl.Tests
             PeripheralControl.RecordReleased();
 
             Assert.Equal(1, recordings);
-            Assert.True(Engine.WaitFor(sm.isStopped));
+            Assert.True(Engine.WaitFor(() => sm.RecordingState == RecordingState.Stopped));
         }
 
         [Fact]

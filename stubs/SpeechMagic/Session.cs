@@ -1,7 +1,7 @@
 // Stand-in for the SpeechMagic InterActive speech engine, SpeechMagic.Interop.SmIaCore (see README.md).
-// The engine is not rebuilt: events fire on the caller's thread; a stop that Stop() asks for is
-// reported (sstStopped) after it returns, through the thread's WinForms message loop, as a COM
-// event arrives. The engine "hears" what a recording is: RecordFromFile(wav) takes the words of
+// The engine is not rebuilt: events fire on the caller's thread; Stop() reports sstStopping and leaves
+// the session stopped, and the report of the stop (audio state, sstStopped) arrives after it returns,
+// through the thread's WinForms message loop, as a COM event does; a Record() or Play() delivers it first. The engine "hears" what a recording is: RecordFromFile(wav) takes the words of
 // the transcript beside the WAV (<wav>.txt). Words that are a command of the active recognizer's active grammars raise
 // OnCommand (dictation grammars hold commands too, e.g. named fields); with a dictation recognizer
 // active other words are written into the active document's text at the cursor, with their audio.
@@ -59,6 +59,7 @@ namespace SpeechMagic.Interop.SmIaCore
         private SessionState mState = SessionState.sstStopped;
         private IRecognizer mActiveRecognizer;
         private IDocument mActiveDocument;
+        private bool mStopReportPending;
         private readonly System.Windows.Forms.Control mEvents = new System.Windows.Forms.Control();
 
         public SessionClass()
@@ -143,6 +144,7 @@ namespace SpeechMagic.Interop.SmIaCore
         {
             if (mState != SessionState.sstStopped)
                 throw new InvalidOperationException("The session is not stopped.");
+            Stopped();
             SetState(SessionState.sstRecording);
             SetAudioState(AudioState.stVORRecording);
         }
@@ -152,14 +154,17 @@ namespace SpeechMagic.Interop.SmIaCore
             if (mState != SessionState.sstRecording && mState != SessionState.sstPlaying)
                 return;
             SetState(SessionState.sstStopping);
+            mState = SessionState.sstStopped;
+            mStopReportPending = true;
             mEvents.BeginInvoke(new Action(Stopped));
         }
 
-        /// <summary>The end of the stop, reported after Stop() has returned.</summary>
+        /// <summary>The report of the stop, delivered once, after Stop() has returned.</summary>
         private void Stopped()
         {
-            if (mState != SessionState.sstStopping)
+            if (!mStopReportPending)
                 return;
+            mStopReportPending = false;
             SetAudioState(VORLevel > 0 ? AudioState.stVORStop : AudioState.stInactive);
             SetState(SessionState.sstStopped);
         }
@@ -169,6 +174,7 @@ namespace SpeechMagic.Interop.SmIaCore
         {
             if (Document == null || mState != SessionState.sstStopped)
                 throw new InvalidOperationException("Nothing to play.");
+            Stopped();
             SetState(SessionState.sstPlaying);
             SetAudioState(AudioState.stPlaying);
             Document.AudioPosition = Document.AudioFileLength;
