@@ -1,8 +1,9 @@
 // Stand-in for the SpeechMagic InterActive speech engine, SpeechMagic.Interop.SmIaCore (see README.md).
 // The engine is not rebuilt: events fire on the caller's thread; Stop() reports sstStopping and leaves
 // the session stopped, and the report of the stop (audio state, sstStopped) arrives after it returns,
-// through the thread's WinForms message loop, as a COM event does; a Record() or Play() delivers it first. The engine "hears" what a recording is: RecordFromFile(wav) takes the words of
-// the transcript beside the WAV (<wav>.txt). Words that are a command of the active recognizer's active grammars raise
+// through the thread's WinForms message loop, as a COM event does; a Record() or Play() delivers it first.
+// The engine "hears" what a recording is: RecordFromFile(wav) takes the words of the transcript
+// beside the WAV (<wav>.txt). Words that are a command of the active recognizer's active grammars raise
 // OnCommand (dictation grammars hold commands too, e.g. named fields); with a dictation recognizer
 // active other words are written into the active document's text at the cursor, with their audio.
 using System;
