@@ -15,16 +15,18 @@ namespace Velneto.RISr2.r2SmControl
 
         public static string FetchFileToOpen(string fileTypes, string filemask)
         {
-            System.Windows.Forms.OpenFileDialog openDlg = new System.Windows.Forms.OpenFileDialog();
-            openDlg.Filter = String.Format("{0} ({1})|{1}|All files (*.*)|*.*", fileTypes, filemask);
-            openDlg.FilterIndex = 0;
-            openDlg.RestoreDirectory = true;
-            openDlg.FileName = filemask;
+            using (System.Windows.Forms.OpenFileDialog openDlg = new System.Windows.Forms.OpenFileDialog())
+            {
+                openDlg.Filter = String.Format("{0} ({1})|{1}|All files (*.*)|*.*", fileTypes, filemask);
+                openDlg.FilterIndex = 0;
+                openDlg.RestoreDirectory = true;
+                openDlg.FileName = filemask;
 
-            if (openDlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
-                return "";
+                if (openDlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                    return "";
 
-            return openDlg.FileName;
+                return openDlg.FileName;
+            }
         }
 	  
 		public static string GetWaveFilename(string filename)
