@@ -67,6 +67,17 @@ namespace r2SmControl.Tests
             Assert.True(engine.Sm.isStopped());
             Assert.Equal(44 + 700 * 32, new FileInfo(File(engine, "R1.wav")).Length);
             Assert.Equal("Findings: [clear lungs] Impression: [normal]", System.IO.File.ReadAllText(File(engine, "R1.doc")));
+
+            engine.Sm.RecordingStateChanged += (s, e) =>
+            {
+                if (engine.Sm.RecordingState == RecordingState.Stopping)
+                    engine.Sm.save("", "R1");
+            };
+            engine.Sm.record("R1");
+            engine.Sm.RecordFromFile(engine.Wav("clear", 100));
+            engine.Sm.stop("R1");
+            engine.WaitForStop();
+            Assert.Equal(44 + 800 * 32, new FileInfo(File(engine, "R1.wav")).Length);
         }
 
         [Fact]
@@ -121,6 +132,11 @@ namespace r2SmControl.Tests
             Assert.Equal(Recognizer.Dictation, engine.Sm.ActiveRecognizer);
             Assert.Equal(4, opened);
             Assert.Equal(4, completed);
+
+            engine.Sm.record("C");
+            engine.Sm.ActivateDictation("A", config.ApprovedStatusKey, "DOC"); //waits for the stop
+            engine.WaitForStop();
+            Assert.Equal(Recognizer.Command, engine.Sm.ActiveRecognizer);
         }
 
         [Fact]
@@ -291,6 +307,9 @@ namespace r2SmControl.Tests
             engine.Say("lungs");
             Assert.True(engine.Sm.isDirty("R1"));
             Assert.True(engine.Sm.isAudioChanged("R1"));
+            System.IO.File.Delete(File(engine, "R1.srr"));
+            Directory.CreateDirectory(File(engine, "R1.srr"));
+            Assert.ThrowsAny<Exception>(() => engine.Sm.save("", "R1"));
         }
 
         [Fact]

@@ -102,6 +102,7 @@ namespace r2SmControl.Tests
             Assert.True(Node(grammarNode.Nodes, "G-on").Checked);
             Assert.False(off.Checked);
             Assert.Equal("say G-off", off.Nodes[0].Text);
+            Assert.Empty(off.Nodes[0].Nodes);
         }
 
         /// <summary>Clicks a menu item whose save dialog gets this file name.</summary>
@@ -194,9 +195,8 @@ namespace r2SmControl.Tests
         public void NamedFieldsComeFromTheVoiceEnabledJumpPoints()
         {
             Engine engine = Engine.Start();
-            engine.Open("Findings: [Findings] Impression: [Impression] Comparison: []");
-            engine.Report.DocumentMap.JumpPoints[1].VoiceEnabled = false;
-            engine.Report.DocumentMap.JumpPoints.RemoveAt(2);
+            engine.Open("Comparison: [] Findings: [Findings] Impression: [Impression]");
+            engine.Report.DocumentMap.JumpPoints[2].VoiceEnabled = false;
 
             engine.Sm.RebuildNamedFieldGrammar(new JumpPointField[0]);
 

@@ -77,6 +77,9 @@ namespace r2SmControl.Tests
             Assert.Equal(new[] { RecordingState.Recording, RecordingState.Stopping, RecordingState.Stopped }, states.ToArray());
             Assert.Equal(1, stops);
             Assert.False(speechMagicInterface.IsRecordingOn);
+            SessionClass session = new SessionClass();
+            new CoreStateChangeHandler(session);
+            session.Record(); //a state change before anyone listens to the handler
         }
 
         [Fact]
@@ -113,6 +116,13 @@ namespace r2SmControl.Tests
             Assert.Equal(Recognizer.Dictation, engine.Sm.ActiveRecognizer);
             engine.Sm.SetActiveRecognizer(Recognizer.Spelling);
             Assert.Equal(Recognizer.Spelling, engine.Sm.ActiveRecognizer);
+
+            engine.Sm.CleanUp();
+            speechMagicInterface commandOnly = speechMagicInterface.getInstance();
+            commandOnly.LoadProfile(Engine.Profile.Replace("<DictationRecognizer>true", "<DictationRecognizer>false"), Engine.User);
+            commandOnly.initialize();
+            commandOnly.InitRecognizers();
+            Assert.Equal(Recognizer.Command, commandOnly.ActiveRecognizer);
         }
 
         [Fact]
@@ -218,7 +228,8 @@ namespace r2SmControl.Tests
             Assert.Equal(4, audio.GlobalTone);
             Assert.Equal(70, audio.GlobalPlaybackSpeed);
             Assert.Equal(30, audio.GlobalWaveVolume);
-            Assert.Equal(2000, engine.Sm.AutoBackspaceIntreval);
+            Assert.Equal(2, engine.Sm.AutoBackspaceIntreval);
+            Assert.Equal(2000, ((SpeechMagic.Interop.SmIa.IAudio)typeof(speechMagicInterface).GetField("mAudio", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(engine.Sm)).AutoBackspaceInterval);
             Assert.True(engine.Sm.AcousticFeedback);
         }
 
@@ -233,6 +244,13 @@ namespace r2SmControl.Tests
             Assert.Equal(Recognizer.None, engine.Sm.ActiveRecognizer);
             Assert.NotSame(engine.Sm, speechMagicInterface.getInstance());
             Assert.Equal(new[] { true, true }, engine.Sm.DependencyCheck());
+            engine.Sm.play("R1");
+            engine.Sm.record("R1");
+            engine.Sm.rewind("R1");
+            engine.Sm.fastForward("R1");
+            engine.Sm.seekToPos(0, "R1");
+            engine.Sm.ActivateDictation("R1", 1, "DOC");
+            Assert.Contains("stop session is null.", Engine.Log);
         }
     }
 }

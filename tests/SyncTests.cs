@@ -132,8 +132,10 @@ namespace r2SmControl.Tests
             engine.Open("Findings: [x]");
 
             engine.Sm.RegisterForAdaptation("R1");
+            engine.Sm.RegisterForAdaptation("");
 
             Assert.Contains("100476", Engine.Log);
+            Assert.Contains("RegisterForAdaptation aAlias=R1", Engine.Log);
         }
 
         [Fact]

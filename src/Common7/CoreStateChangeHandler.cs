@@ -54,7 +54,7 @@ namespace Velneto.RISr2.r2SmControl
 					break;
 			}
 
-			if(passStateChangeToCaller)
+			if(passStateChangeToCaller && StateChanged != null)
 				StateChanged.Invoke(state);
 
 			if (sw.ElapsedMilliseconds > 1000)

@@ -274,9 +274,10 @@ namespace Velneto.RISr2.r2SmControl
 			// This will also prevent flicker as BeginUpdate cause the
 			// treeview to lock so we dont see the expand/collapse
 			// EndUpdate will then re-draw the whole lot one time
-			if (this.InvokeRequired)
+			if (!this.InvokeRequired)
 			  this.treeGrammar.BeginUpdate();
 
+			bool added = true;
 			m_bIgnoreCheckEvent = true;
 			UserPreferenceContainer upc = UserPreferenceContainer.getInstance();
 			try
@@ -325,10 +326,11 @@ namespace Velneto.RISr2.r2SmControl
 			catch(Exception ex)
 			{
 				MessageBox.Show(ex.Message);
+				added = false;
 			}
 			m_bIgnoreCheckEvent = false;
 			this.treeGrammar.EndUpdate(); // makes display as thats what it should be
-			return true;
+			return added;
 		}
 
 		public bool RemoveGrammar(string name)
@@ -471,7 +473,7 @@ namespace Velneto.RISr2.r2SmControl
 				OnCommandsNeeded(this, datac.name, data.name , out commands);		
 				e.Node.Nodes.RemoveAt(0);
 				if (commands != null && commands.Length > 0)
-					AddToNode(e.Node, commands, true, true);
+					AddToNode(e.Node, commands, false, true);
 			}
 		}
 

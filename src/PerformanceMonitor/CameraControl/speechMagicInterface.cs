@@ -265,6 +265,9 @@ namespace Velneto.RISr2.r2SmControl
         private bool pendingFForward = false;
         private bool pendingStartAudioWizard = false;
         private bool pendingSetActiveDocument = false;
+        private string pendingActivateAlias = null;
+        private decimal pendingStatusKey = 0;
+        private bool pendingSave = false;
         private bool mVisualGuardCheck = true;
         private System.Timers.Timer tVisualGuard = null;
         private bool bPendingRecord = false;
@@ -617,7 +620,7 @@ namespace Velneto.RISr2.r2SmControl
 
             try
             {
-                Logger.Log(123552, string.Format("ActivateDictation aAlias({0}) aStatusKey({1}) aReportFormat({2}) State({3})", aAlias, aStatusKey, aReportFormat, mSession.State));
+                Logger.Log(123552, string.Format("ActivateDictation aAlias({0}) aStatusKey({1}) aReportFormat({2}) State({3})", aAlias, aStatusKey, aReportFormat, mSession == null ? (object)null : mSession.State));
 
                 if (mSession != null && mSession.State == SessionState.sstStopped)
                 {
@@ -687,6 +690,8 @@ namespace Velneto.RISr2.r2SmControl
                 else if (mSession != null && mSession.State == SessionState.sstRecording)
                 {
                     pendingSetActiveDocument = true;
+                    pendingActivateAlias = aAlias;
+                    pendingStatusKey = aStatusKey;
                     stop("");
                 }
                 //happens when user does Open/Close/Open quickly
@@ -694,6 +699,8 @@ namespace Velneto.RISr2.r2SmControl
                 else
                 {
                     pendingSetActiveDocument = true;
+                    pendingActivateAlias = aAlias;
+                    pendingStatusKey = aStatusKey;
                     stop("");
                 }
             }
@@ -876,7 +883,7 @@ namespace Velneto.RISr2.r2SmControl
                                                 );
                             int startGetGrammar = Environment.TickCount;
                             PerformanceLogger.Log("CD - PerformanceLog", "Thread ID: " + Thread.CurrentThread.ManagedThreadId + " " + "speechMagicInterface GetGrammars started ");
-                            myGrammars = myDictationRecognizer.GrammarContainer.GetGrammars(GrammarQueryType.gqtActive);
+                            myGrammars = myDictationRecognizer == null ? null : myDictationRecognizer.GrammarContainer.GetGrammars(GrammarQueryType.gqtActive);
                             int endGetGrammar = Environment.TickCount;
                             PerformanceLogger.Log("CD - PerformanceLog", String.Format("Thread ID: {0} speechMagicInterface GetGrammars finished and took: {1}", Thread.CurrentThread.ManagedThreadId, (endGetGrammar - startGetGrammar)));
                             if (myGrammars != null)
@@ -1140,6 +1147,7 @@ namespace Velneto.RISr2.r2SmControl
             catch (Exception exCleanUp)
             {
                 LoggerSM.Error(String.Format("RemoveFormatting exception was thrown, exception= {0}", exCleanUp.ToString()));
+                throw;
             }
             finally
             {
@@ -1421,6 +1429,7 @@ namespace Velneto.RISr2.r2SmControl
                 onlineSyncClient.OpenForCache(ReportingSettings.ReportingSMUserCachePath,
                             Helper.SMUserCacheConnectionString);
                 var users = syncIDataQuery2.QueryUsers(ref mUserProfile.InputChannel, (LanguageId)mUserProfile.Language, mUserProfile.Context);
+                if (Marshal.IsComObject(onlineSyncClient)) Marshal.ReleaseComObject(onlineSyncClient);
                 if (Array.IndexOf(users, User) >= 0)
                 {
                     Logger.Log(123552, "IsUserInCache exists.");
@@ -1640,9 +1649,9 @@ namespace Velneto.RISr2.r2SmControl
 
 
             System.Threading.Thread.Sleep(10);
-            Logger.Log(123552, string.Format("play State({0}) entered. {1}.", mSession.State, DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss:ffff")));
+            Logger.Log(123552, string.Format("play State({0}) entered. {1}.", mSession == null ? (object)null : mSession.State, DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss:ffff")));
 
-            if (mSession != null & mSession.ActiveDocument != null &
+            if (mSession != null && mSession.ActiveDocument != null &&
                 mSession.State == SessionState.sstStopped)
             {
                 try
@@ -1667,12 +1676,12 @@ namespace Velneto.RISr2.r2SmControl
             if (CDPerformanceLogger.IsDebugEnabled) CDPerformanceLogger.Debug("speechMagicInterface.record started");
             int startTime = Environment.TickCount;
 
-            Logger.Log(123552, string.Format("record State({0}) entered. {1}.", mSession.State, DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss:ffff")));
+            Logger.Log(123552, string.Format("record State({0}) entered. {1}.", mSession == null ? (object)null : mSession.State, DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss:ffff")));
 
             if (isShowingMustDictateInsideEditableRegionMessageBox) return;
 
             //only able to record if a document has been opened
-            if (mSession != null & mSession.ActiveDocument != null &
+            if (mSession != null && mSession.ActiveDocument != null &&
                 mSession.State == SessionState.sstStopped)
             {
 
@@ -1791,7 +1800,7 @@ namespace Velneto.RISr2.r2SmControl
         }
         public sealed override void stop(String aAlias)
         {
-            Logger.Log(123552, string.Format("stop State({0}) entered. {1}.", mSession.State, DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss:ffff")));
+            Logger.Log(123552, string.Format("stop State({0}) entered. {1}.", mSession == null ? (object)null : mSession.State, DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss:ffff")));
 
             if (mSession == null)
             {
@@ -1829,7 +1838,7 @@ namespace Velneto.RISr2.r2SmControl
         public sealed override void rewind(String aAlias)
         {
             Logger.Log(123552, string.Format("rewind State({0}) entered. {1}.",
-                mSession.State, DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss:ffff")));
+                mSession == null ? (object)null : mSession.State, DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss:ffff")));
 
             if (mSession != null && mSession.ActiveDocument != null &&
                 (mSession.State == SessionState.sstStopped))
@@ -1848,9 +1857,9 @@ namespace Velneto.RISr2.r2SmControl
         }
         public sealed override void fastForward(String aAlias)
         {
-            Logger.Log(123552, string.Format("fastForward State({0}) entered. {1}.", mSession.State, DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss:ffff")));
+            Logger.Log(123552, string.Format("fastForward State({0}) entered. {1}.", mSession == null ? (object)null : mSession.State, DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss:ffff")));
 
-            if (mSession != null & mSession.ActiveDocument != null &
+            if (mSession != null && mSession.ActiveDocument != null &&
                  mSession.State == SessionState.sstStopped)
             {
                 Audio.FastForward();
@@ -1875,7 +1884,7 @@ namespace Velneto.RISr2.r2SmControl
             {
                 LoggerSM.Debug("seekToPos has started");
 
-                if (mSession != null & mSession.ActiveDocument != null)
+                if (mSession != null && mSession.ActiveDocument != null)
                 {
                     LoggerSM.Debug("seekToPos - mSession != null & mSession.ActiveDocument != null");
 
@@ -2035,6 +2044,7 @@ namespace Velneto.RISr2.r2SmControl
                         {
                             String eid = mDocumentObjects[aAlias].mySrrFileName + " and " + mDocumentObjects[aAlias].myWavFileName + " " + ex;
                             Logger.Log(100464, eid);
+                            throw;
                         }
 
                         try
@@ -2075,12 +2085,18 @@ namespace Velneto.RISr2.r2SmControl
                 else if (mSession.State == SessionState.sstRecording)
                 {
                     stop(aAlias);
-                    save(aFilename, aAlias);
+                    if (mSession.State == SessionState.sstStopped)
+                        save(aFilename, aAlias);
+                    else
+                        pendingSave = true;    //saved when the stop is reported
                 }
                 else
                 {
                     stop(aAlias);
-                    save(aFilename, aAlias);
+                    if (mSession.State == SessionState.sstStopped)
+                        save(aFilename, aAlias);
+                    else
+                        pendingSave = true;    //saved when the stop is reported
                 }
             }
             finally
@@ -2163,7 +2179,7 @@ namespace Velneto.RISr2.r2SmControl
                 Logger.Log(123552, "RegisterForAdaptation entered.");
                 if (aAlias == "")
                 {
-                    aAlias = Path.GetFileNameWithoutExtension(mDocumentObjects[aAlias].myDocFileName);
+                    aAlias = Path.GetFileNameWithoutExtension(mDocumentObjects[mAlias].myDocFileName);
                 }
                 Logger.Log(123552, "RegisterForAdaptation aAlias=" + aAlias);
 
@@ -2606,7 +2622,7 @@ namespace Velneto.RISr2.r2SmControl
             {
                 if (mAudio != null)
                 {
-                    return mAudio.AutoBackspaceInterval;
+                    return mAudio.AutoBackspaceInterval / 1000;
                 }
                 else
                     return 0;
@@ -3300,7 +3316,7 @@ namespace Velneto.RISr2.r2SmControl
                         phonTrans = jp.NamePhonetic;
                         if (string.IsNullOrEmpty(jp.Name) && string.IsNullOrEmpty(jp.NamePhonetic))
                         {
-                            return;
+                            continue;
                         }
                         if (string.IsNullOrEmpty(jp.NamePhonetic))
                         {
@@ -3309,7 +3325,7 @@ namespace Velneto.RISr2.r2SmControl
                                 phonTrans = transcription[0];
                             else
                             {
-                                return;
+                                continue;
                             }
                         }
                         SCategoryMember terminal = new SCategoryMember();
@@ -3422,9 +3438,15 @@ namespace Velneto.RISr2.r2SmControl
                         RaiseOnSetVolumeEvent(0, 0);
                     }
 
+                    if (pendingSave)
+                    {
+                        pendingSave = false;
+                        save("", mAlias);
+                    }
+
                     if (pendingSetActiveDocument)
                     {
-                        ActivateDictation(mAlias, 0, null);
+                        ActivateDictation(pendingActivateAlias, pendingStatusKey, null);
                     }
 
                     if (pendingSwitchRecognizer)
@@ -3750,7 +3772,7 @@ namespace Velneto.RISr2.r2SmControl
                         }
                         bookMarkCommand.terminal = ((String)aBookMarkList[i]);
                         String phonSymbol = "PHONETIC = \"";
-                        for (int j = 0; j < phon.Length; j++)
+                        for (int j = 0; phon != null && j < phon.Length; j++)
                         {
                             phonSymbol = phonSymbol + phon[j] + ";";
                         }
@@ -4018,9 +4040,9 @@ namespace Velneto.RISr2.r2SmControl
             }
             finally
             {
-                reportArea.Save(aFilePath);
+                if (reportArea != null) reportArea.Save(aFilePath);
                 mEditor.RemoveDocument("TEMP");
-                if (Marshal.IsComObject(reportArea)) Marshal.ReleaseComObject(reportArea);
+                if (reportArea != null && Marshal.IsComObject(reportArea)) Marshal.ReleaseComObject(reportArea);
                 GC.Collect();
 
                 Logger.Log(123552, "InsertJumpPoint exit");
