@@ -22,28 +22,19 @@ namespace Velneto.RISr2.r2SmControl
 
         public void prefixGrammarFiles()
         {
-            string gramaParfix = ReportingSettings.ReportingGrammarPath;
+            string grammarPrefix = ReportingSettings.ReportingGrammarPath;
 
-            string grammarTemp = "";
-            int gramaCnt = 0;
+            int grammarIndex = 0;
             foreach (string s in this.commandGrammars) {
-                grammarTemp = gramaParfix + s;
-                this.commandGrammars[gramaCnt] = grammarTemp;
-                gramaCnt++;
+                this.commandGrammars[grammarIndex] = grammarPrefix + s;
+                grammarIndex++;
             }
-            grammarTemp = "";
-            gramaCnt = 0;
-            grammarTemp = "";
-            gramaCnt = 0;
+            grammarIndex = 0;
 
             foreach (string s1 in this.dictationGrammars){
-                grammarTemp = gramaParfix + s1;
-                this.dictationGrammars[gramaCnt] = grammarTemp;
-                gramaCnt++;
+                this.dictationGrammars[grammarIndex] = grammarPrefix + s1;
+                grammarIndex++;
             }
-
-            grammarTemp = "";
-            gramaCnt = 0;
 
         }       
 
