@@ -2407,8 +2407,7 @@ namespace Velneto.RISr2.r2SmControl
 
         public sealed override RecordingFormat getRecordingFormat(String aAlias)
         {
-            RecordingFormat RecordingFormat = new RecordingFormat();
-            return RecordingFormat;
+            return new RecordingFormat();
         }
 
         public sealed override void setRecordingFormat(String aAlias, RecordingFormat aRecordingFormat)
@@ -2779,7 +2778,6 @@ namespace Velneto.RISr2.r2SmControl
                 case cmdId_UndoWord:
                     if (_ReportingSystem != null && _ReportingSystem.Document != null)
                     {
-                        object Unit = Type.Missing;
                         _ReportingSystem.Undo();
                     }
                     break;
@@ -2974,7 +2972,7 @@ namespace Velneto.RISr2.r2SmControl
             SGrammarSymbol sgsTemp;
             string[] grammars = { inGrammar };
 
-            ((IRecognizer)mSession.ActiveRecognizer).GrammarContainer.GetSymbols(GrammarSymbolQueryType.gsqkActiveGrammarsAll, ref grammars, out sgs);
+            mSession.ActiveRecognizer.GrammarContainer.GetSymbols(GrammarSymbolQueryType.gsqkActiveGrammarsAll, ref grammars, out sgs);
 
             foreach (SGrammarSymbol templ in sgs)
                 if (string.Compare(templ.symbolName, inSymbol, true) == 0)
@@ -3061,8 +3059,7 @@ namespace Velneto.RISr2.r2SmControl
                     }
                     else
                     {
-                        Exception e = new Exception("The jupmpoint is null");
-                        throw e;
+                        throw new Exception("The jupmpoint is null");
                     }
 
                 }
@@ -3099,8 +3096,7 @@ namespace Velneto.RISr2.r2SmControl
                     }
                     else
                     {
-                        Exception e = new Exception("The jupmpoint is null");
-                        throw e;
+                        throw new Exception("The jupmpoint is null");
                     }
 
                 }
@@ -3283,9 +3279,8 @@ namespace Velneto.RISr2.r2SmControl
         private void UpdateNamedFieldCategory(IGrammarContainer grammarContainer)
         {
             string[] grammarNames = { namedFieldGrammar };
-            SGrammarErrorInfo[] errInfo = null;
             SGrammarSymbol[] grammarSymbols = null;
-            errInfo = grammarContainer.GetSymbols(GrammarSymbolQueryType.gsqkAllKindsInSpecifiedGrammars,
+            grammarContainer.GetSymbols(GrammarSymbolQueryType.gsqkAllKindsInSpecifiedGrammars,
                 ref grammarNames, out grammarSymbols);
 
             if (grammarSymbols != null)
@@ -3826,7 +3821,7 @@ namespace Velneto.RISr2.r2SmControl
                             for (int j = 0; j < aAuto.GetLength(0); j++)
                             {
                                 normalCommand = new SCategoryMember();
-                                normalCommand.terminal = ((string)(aAuto[j, 0]));
+                                normalCommand.terminal = aAuto[j, 0];
 
                                 string phonSymbol = "PHONETIC = \"";
                                 phonSymbol = phonSymbol + aAuto[j, 2];
@@ -4011,7 +4006,6 @@ namespace Velneto.RISr2.r2SmControl
             ISplitInfo splitInfo = null;
             IDeletionInfo deleInfo = null;
             IArea smReportArea = null;
-            string[] namedField = { "" };
             ITextDocument reportArea = null;
             try
             {
