@@ -3773,7 +3773,7 @@ namespace Velneto.RISr2.r2SmControl
                         }
                         phonSymbol = phonSymbol + "\";";
                         bookMarkCommand.symbolAttributeDefinitions = phonSymbol;
-                        bookMarkCommand.semanticStatements = "id=\"1050\";target=\"0\";macroname=\"" + (String)aBookMarkList[i] + "\";file=\"" + aFileName + "\";";
+                        bookMarkCommand.semanticStatements = "id=\"" + cmdId_InsertMacro + "\";target=\"0\";macroname=\"" + (String)aBookMarkList[i] + "\";file=\"" + aFileName + "\";";
                         terms[i] = bookMarkCommand;
                     }
                     try
@@ -3830,10 +3830,10 @@ namespace Velneto.RISr2.r2SmControl
                                 normalCommand.symbolAttributeDefinitions = phonSymbol;
 
                                 if (isAutoTextContent)
-                                    normalCommand.semanticStatements = "id=\"1051\";target=\"0\";autotext=\""
+                                    normalCommand.semanticStatements = "id=\"" + cmdId_InsertAutoText + "\";target=\"0\";autotext=\""
                                         + aAuto[j, 0] + "\";key=\"" + aAuto[j, 1] + "\";";
                                 else if (isStandardAnswerContent)
-                                    normalCommand.semanticStatements = "id=\"1052\";target=\"0\";normal=\"" + aAuto[j, 0] + "\";"
+                                    normalCommand.semanticStatements = "id=\"" + cmdId_InsertNormal + "\";target=\"0\";normal=\"" + aAuto[j, 0] + "\";"
                                         + "key=\"" + aAuto[j, 1] + "\";";
 
                                 if (aRemove)
