@@ -237,7 +237,7 @@ namespace Velneto.RISr2.r2SmControl
         public SMProfile mUserProfile;
 
         private PhoneticTranscriber myPhoneticTranscriber = null;
-        private PhoneticTranscriptionQuality myQ;
+        private PhoneticTranscriptionQuality myTranscriptionQuality;
 
         private IDictationRecognizer myDictationRecognizer = null;
         private ICommandRecognizer myCommandRecognizer = null;
@@ -1507,7 +1507,7 @@ namespace Velneto.RISr2.r2SmControl
 
             try
             {
-                sOut = myPhoneticTranscriber.Transcribe(sIn, out myQ);
+                sOut = myPhoneticTranscriber.Transcribe(sIn, out myTranscriptionQuality);
                 Logger.Log(123552, "PhoneticTranscribe sOut=" + sOut);
                 return sOut;
             }
@@ -1526,7 +1526,7 @@ namespace Velneto.RISr2.r2SmControl
 
                 //try with language instead of context
                 myPhoneticTranscriber.Open(langID);
-                sOut = myPhoneticTranscriber.Transcribe(sIn, out myQ);
+                sOut = myPhoneticTranscriber.Transcribe(sIn, out myTranscriptionQuality);
                 myPhoneticTranscriber.Close();
                 Logger.Log(123552, "PhoneticTranscribe sOut=" + sOut);
                 return sOut;
@@ -2978,8 +2978,8 @@ namespace Velneto.RISr2.r2SmControl
                 if (string.Compare(templ.symbolName, inSymbol, true) == 0)
                 {
                     sgsTemp = templ;
-                    SGrammarSymbolAttribute[] sgs1 = mSession.ActiveRecognizer.GrammarContainer.GetSymbolAttributes(ref sgsTemp);
-                    foreach (SGrammarSymbolAttribute attr in sgs1)
+                    SGrammarSymbolAttribute[] symbolAttributes = mSession.ActiveRecognizer.GrammarContainer.GetSymbolAttributes(ref sgsTemp);
+                    foreach (SGrammarSymbolAttribute attr in symbolAttributes)
                         if (string.Compare(attr.name, "display", true) == 0)
                         {
                             try
@@ -4006,11 +4006,11 @@ namespace Velneto.RISr2.r2SmControl
             ISplitInfo splitInfo = null;
             IDeletionInfo deleInfo = null;
             IArea smReportArea = null;
-            ITextDocument reportArea = null;
+            ITextDocument textDoc = null;
             try
             {
-                reportArea = mEditor.NewDocument("TEMP", aWordDoc, true);
-                smReportArea = reportArea.InsertArea(AreaType.atJumpPoint, out splitInfo, out deleInfo);
+                textDoc = mEditor.NewDocument("TEMP", aWordDoc, true);
+                smReportArea = textDoc.InsertArea(AreaType.atJumpPoint, out splitInfo, out deleInfo);
 
                 if (aName != "")
                 {
@@ -4034,9 +4034,9 @@ namespace Velneto.RISr2.r2SmControl
             }
             finally
             {
-                if (reportArea != null) reportArea.Save(aFilePath);
+                if (textDoc != null) textDoc.Save(aFilePath);
                 mEditor.RemoveDocument("TEMP");
-                if (reportArea != null && Marshal.IsComObject(reportArea)) Marshal.ReleaseComObject(reportArea);
+                if (textDoc != null && Marshal.IsComObject(textDoc)) Marshal.ReleaseComObject(textDoc);
                 GC.Collect();
 
                 Logger.Log(123552, "InsertJumpPoint exit");
@@ -4051,37 +4051,37 @@ namespace Velneto.RISr2.r2SmControl
         /// <param name="id"> The ID of Jump Point to delete.</param>
         public void DeleteJumpPoint(string id, object aWordDoc, string aFilePath)
         {
-            ITextDocument reportArea = mEditor.NewDocument("TEMP", aWordDoc, true);
+            ITextDocument textDoc = mEditor.NewDocument("TEMP", aWordDoc, true);
 
-            if (reportArea != null)
+            if (textDoc != null)
             {
-                reportArea.DeleteArea(Int32.Parse(id), true);
+                textDoc.DeleteArea(Int32.Parse(id), true);
             }
 
-            reportArea.Save(aFilePath);
+            textDoc.Save(aFilePath);
             mEditor.RemoveDocument("TEMP");
-            if (Marshal.IsComObject(reportArea)) Marshal.ReleaseComObject(reportArea);
+            if (Marshal.IsComObject(textDoc)) Marshal.ReleaseComObject(textDoc);
             GC.Collect();
         }
 
         public ArrayList GetJumpPointAreas()
         {
-            ArrayList stringReturn = new ArrayList();
+            ArrayList jumpPoints = new ArrayList();
             if (mAlias != "" && mAlias != null)
             {
-                IAreaCollection splitCollection = mDocumentObjects[mAlias].myITextDocument.GetAreas(
+                IAreaCollection jumpPointAreas = mDocumentObjects[mAlias].myITextDocument.GetAreas(
                     AreaType.atJumpPoint, true);
 
-                foreach (IArea ar in splitCollection)
+                foreach (IArea ar in jumpPointAreas)
                 {
-                    string[,] stringstuff = new string[1, 3];
-                    stringstuff[0, 0] = ar.Id.ToString();
-                    stringstuff[0, 1] = ar[namedFieldName];
-                    stringstuff[0, 2] = ar[namedFieldGotoName];
-                    stringReturn.Add(stringstuff);
+                    string[,] jumpPoint = new string[1, 3];
+                    jumpPoint[0, 0] = ar.Id.ToString();
+                    jumpPoint[0, 1] = ar[namedFieldName];
+                    jumpPoint[0, 2] = ar[namedFieldGotoName];
+                    jumpPoints.Add(jumpPoint);
                 }
             }
-            return stringReturn;
+            return jumpPoints;
         }
 
         public ArrayList GetJumpPointAreas(object aWordDoc)
@@ -4090,24 +4090,24 @@ namespace Velneto.RISr2.r2SmControl
             {
                 mEditor = new Editor();
             }
-            ITextDocument reportArea = mEditor.NewDocument("TEMP", aWordDoc, true);
-            ArrayList stringReturn = new ArrayList();
-            IAreaCollection splitCollection = reportArea.GetAreas(
+            ITextDocument textDoc = mEditor.NewDocument("TEMP", aWordDoc, true);
+            ArrayList jumpPoints = new ArrayList();
+            IAreaCollection jumpPointAreas = textDoc.GetAreas(
                 AreaType.atJumpPoint, true);
 
-            foreach (IArea ar in splitCollection)
+            foreach (IArea ar in jumpPointAreas)
             {
-                string[,] stringstuff = new string[1, 3];
-                stringstuff[0, 0] = ar.Id.ToString();
-                stringstuff[0, 1] = ar[namedFieldName];
-                stringstuff[0, 2] = ar[namedFieldGotoName];
-                stringReturn.Add(stringstuff);
+                string[,] jumpPoint = new string[1, 3];
+                jumpPoint[0, 0] = ar.Id.ToString();
+                jumpPoint[0, 1] = ar[namedFieldName];
+                jumpPoint[0, 2] = ar[namedFieldGotoName];
+                jumpPoints.Add(jumpPoint);
             }
             mEditor.RemoveDocument("TEMP");
-            if (Marshal.IsComObject(reportArea)) Marshal.ReleaseComObject(reportArea);
+            if (Marshal.IsComObject(textDoc)) Marshal.ReleaseComObject(textDoc);
             GC.Collect();
 
-            return stringReturn;
+            return jumpPoints;
         }
 
         /// <summary>
@@ -4116,8 +4116,8 @@ namespace Velneto.RISr2.r2SmControl
         /// </summary>
         public string GetCurrentSection()
         {
-            CursorPosition temp = CursorPosition.cpUp;
-            IArea currentArea = mDocumentObjects[mAlias].myITextDocument.GetCurrentArea(ref temp);
+            CursorPosition cursorPosition = CursorPosition.cpUp;
+            IArea currentArea = mDocumentObjects[mAlias].myITextDocument.GetCurrentArea(ref cursorPosition);
             if (currentArea != null)
                 return currentArea.Id.ToString(); // may be null, ignore for now
 
