@@ -12,9 +12,9 @@ namespace Velneto.RISr2.r2SmControl
 
         #endregion
 
-        public global::SpeechMagic.Interop.SmIa.LanguageId SMLANGUAGEIDToLanguageId(SpeechMagic.SMApi.SMLANGUAGEID SmIaLanguageId)
+        public global::SpeechMagic.Interop.SmIa.LanguageId SMLANGUAGEIDToLanguageId(SpeechMagic.SMApi.SMLANGUAGEID languageId)
         {
-            switch (SmIaLanguageId)
+            switch (languageId)
             {
                 case SpeechMagic.SMApi.SMLANGUAGEID.SM_Chinese_CN: return global::SpeechMagic.Interop.SmIa.LanguageId.LANGUAGE_CHD_CHN;
                 case SpeechMagic.SMApi.SMLANGUAGEID.SM_Chinese_TW: return global::SpeechMagic.Interop.SmIa.LanguageId.LANGUAGE_CHT_TWN;
