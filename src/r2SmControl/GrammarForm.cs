@@ -296,14 +296,14 @@ namespace Velneto.RISr2.r2SmControl
 					index = treeGrammar.Nodes.Add(new TreeNode(grammar));
 					treeGrammar.Nodes[index].Checked = enabled;
 					treeGrammar.Nodes[index].Tag = new NodeData("", grammar, grammar, NodeType.Grammar);
-					treeGrammar.Nodes[index].NodeFont = new Font(upc.ReportTabBodyFont, upc.ReportTabBodyFontSize, (FontStyle) Enum.Parse(typeof(FontStyle), "Bold"));
+					treeGrammar.Nodes[index].NodeFont = new Font(upc.ReportTabBodyFont, upc.ReportTabBodyFontSize, FontStyle.Bold);
 					treeGrammar.Nodes[index].ForeColor = GetNodeForeColor(NodeType.Grammar);
 				}
 
 				TreeNode newNode = new TreeNode(concept.display);
 				newNode.Checked = enabled;
 				newNode.Tag = concept;
-				newNode.NodeFont = new Font(upc.ReportTabBodyFont, upc.ReportTabBodyFontSize, (FontStyle) Enum.Parse(typeof(FontStyle), "Regular"));
+				newNode.NodeFont = new Font(upc.ReportTabBodyFont, upc.ReportTabBodyFontSize, FontStyle.Regular);
 				newNode.ForeColor = GetNodeForeColor(NodeType.Concept);
 
 				if (commands != null)
@@ -313,7 +313,7 @@ namespace Velneto.RISr2.r2SmControl
 						int i = newNode.Nodes.Add(new TreeNode(nd.display));
 						newNode.Nodes[i].Checked = enabled;
 						newNode.Nodes[i].Tag = nd;
-						newNode.Nodes[i].NodeFont = new Font(upc.ReportTabBodyFont, upc.ReportTabBodyFontSize, (FontStyle) Enum.Parse(typeof(FontStyle), "Italic"));	
+						newNode.Nodes[i].NodeFont = new Font(upc.ReportTabBodyFont, upc.ReportTabBodyFontSize, FontStyle.Italic);	
 						newNode.Nodes[i].ForeColor = GetNodeForeColor(NodeType.Command);
 					}
 				}
